@@ -25,7 +25,7 @@ namespace SocialMediaStream.Tests
                 var provider = new TwitterProvider();
                 typeof(TwitterProvider).GetField("_requestToken", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(provider, new OAuthRequestToken { Token = "REQUEST", TokenSecret = "REQUEST_SECRET" });
-                var page = "<P>Your PIN:</P><DIV id=oauth_pin>1234567</DIV>";
+                var page = "<DIV>Your PIN:</DIV><DIV id=oauth_pin>1234567</DIV>";
 
                 Assert.False((bool)LocalServer.Call(provider, "ValidateLogin", "https://twitter.com/home", page));
                 Assert.False((bool)LocalServer.Call(provider, "ValidateLogin", "https://api.twitter.com/oauth/authorize", "<P>Sign in</P>"));
