@@ -17,11 +17,11 @@ namespace SocialMediaStream.Tests
             var provider = new FacebookProvider();
             var app = (FacebookApp)typeof(FacebookProvider).GetField("_facebookApp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(provider);
 
-            Assert.False((bool)LocalServer.Call(provider, "ValidateLogin", "http://www.facebook.com/connect/login_success.html?error=access_denied", string.Empty));
-            Assert.False((bool)LocalServer.Call(provider, "ValidateLogin", "http://www.facebook.com/profile.php?id=42", string.Empty));
+            Assert.False((bool)Private.Call(provider, "ValidateLogin", "http://www.facebook.com/connect/login_success.html?error=access_denied", string.Empty));
+            Assert.False((bool)Private.Call(provider, "ValidateLogin", "http://www.facebook.com/profile.php?id=42", string.Empty));
             Assert.False(app.IsAuthenticated);
 
-            Assert.True((bool)LocalServer.Call(provider, "ValidateLogin", "http://www.facebook.com/connect/login_success.html#access_token=TOKEN&expires_in=0", string.Empty));
+            Assert.True((bool)Private.Call(provider, "ValidateLogin", "http://www.facebook.com/connect/login_success.html#access_token=TOKEN&expires_in=0", string.Empty));
             Assert.True(app.IsAuthenticated);
             Assert.Equal("TOKEN", app.Session.AccessToken);
         }
@@ -38,11 +38,11 @@ namespace SocialMediaStream.Tests
             {
                 Environment.SetEnvironmentVariable("FACEBOOK_GRAPH_URL", server.Url);
                 var provider = new FacebookProvider();
-                LocalServer.Call(provider, "ValidateLogin", "http://www.facebook.com/connect/login_success.html#access_token=TOKEN", string.Empty);
+                Private.Call(provider, "ValidateLogin", "http://www.facebook.com/connect/login_success.html#access_token=TOKEN", string.Empty);
 
                 var post = Post("message", "Hello");
                 post["description"] = "About";
-                var entry = (ISocialMediaEntry)LocalServer.Call(provider, "ConvertJsonObjectToSocialMediaEntry", post);
+                var entry = (ISocialMediaEntry)Private.Call(provider, "ConvertJsonObjectToSocialMediaEntry", post);
                 Assert.Equal("Alice", entry.Author);
                 Assert.Equal("Hello", entry.Message);
                 Assert.Equal(new DateTime(2010, 8, 2, 21, 27, 44), entry.Timestamp.ToUniversalTime());
@@ -50,9 +50,9 @@ namespace SocialMediaStream.Tests
                 Assert.Equal("Facebook", entry.Provider);
                 Assert.Equal("TOKEN", token);
 
-                entry = (ISocialMediaEntry)LocalServer.Call(provider, "ConvertJsonObjectToSocialMediaEntry", Post("description", "About"));
+                entry = (ISocialMediaEntry)Private.Call(provider, "ConvertJsonObjectToSocialMediaEntry", Post("description", "About"));
                 Assert.Equal("About", entry.Message);
-                Assert.Null(LocalServer.Call(provider, "ConvertJsonObjectToSocialMediaEntry", Post("story", "Joined")));
+                Assert.Null(Private.Call(provider, "ConvertJsonObjectToSocialMediaEntry", Post("story", "Joined")));
             }
         }
 

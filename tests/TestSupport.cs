@@ -42,7 +42,13 @@ namespace SocialMediaStream.Tests
         {
             _listener.Close();
         }
+    }
 
+    /// <summary>
+    /// Calls the private members that the sign-in window and the providers' own loops call.
+    /// </summary>
+    public static class Private
+    {
         public static object Call(object target, string method, params object[] arguments)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, arguments);

@@ -27,11 +27,11 @@ namespace SocialMediaStream.Tests
                     .SetValue(provider, new OAuthRequestToken { Token = "REQUEST", TokenSecret = "REQUEST_SECRET" });
                 var page = "<DIV>Your PIN:</DIV><DIV id=oauth_pin>1234567</DIV>";
 
-                Assert.False((bool)LocalServer.Call(provider, "ValidateLogin", "https://twitter.com/home", page));
-                Assert.False((bool)LocalServer.Call(provider, "ValidateLogin", "https://api.twitter.com/oauth/authorize", "<P>Sign in</P>"));
+                Assert.False((bool)Private.Call(provider, "ValidateLogin", "https://twitter.com/home", page));
+                Assert.False((bool)Private.Call(provider, "ValidateLogin", "https://api.twitter.com/oauth/authorize", "<P>Sign in</P>"));
                 Assert.Null(received);
 
-                Assert.True((bool)LocalServer.Call(provider, "ValidateLogin", "https://api.twitter.com/oauth/authorize", page));
+                Assert.True((bool)Private.Call(provider, "ValidateLogin", "https://api.twitter.com/oauth/authorize", page));
                 Assert.StartsWith("/oauth/access_token?oauth_token=REQUEST&oauth_verifier=1234567", received);
             }
         }
@@ -46,7 +46,7 @@ namespace SocialMediaStream.Tests
                 User = new TwitterUser { ScreenName = "alice", ProfileImageUrl = "file:///nonexistent/alice.png" }
             };
 
-            var entry = (ISocialMediaEntry)LocalServer.Call(new TwitterProvider(), "ConvertTwitterStatusToSocialMediaEntry", status);
+            var entry = (ISocialMediaEntry)Private.Call(new TwitterProvider(), "ConvertTwitterStatusToSocialMediaEntry", status);
             Assert.Equal("alice", entry.Author);
             Assert.Equal("Hello", entry.Message);
             Assert.Equal(status.CreatedDate, entry.Timestamp);
