@@ -66,7 +66,12 @@ namespace SocialMediaStream
 
                 using (var stream = response.GetResponseStream())
                 {
-                    return (new System.Drawing.Bitmap(stream));
+                    // GDI+ reads the image from its stream for as long as the Bitmap lives, so it
+                    // gets a copy in memory that outlives the response.
+                    var memory = new System.IO.MemoryStream();
+                    stream.CopyTo(memory);
+                    memory.Position = 0;
+                    return (new System.Drawing.Bitmap(memory));
                 }
             }
             catch (Exception ex)
