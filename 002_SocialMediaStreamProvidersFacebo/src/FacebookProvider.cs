@@ -53,6 +53,8 @@ namespace SocialMediaStream.Providers.Facebook
                     var entry = this.ConvertJsonObjectToSocialMediaEntry(entryAsJson);
                     if (entry != null)
                         result.Add(entry);
+                    if (result.Count == 10)
+                        break;
                 }
             }
             catch (Exception ex)
