@@ -88,7 +88,7 @@ namespace SocialMediaStream.Providers.Facebook
 
             // This makes one extra Graph request per post, but only for posts that have text,
             // since those without it returned earlier.
-            var fromUser = (JsonObject)this._facebookApp.Get(((JsonObject)entryAsJson["from"])["id"].ToString());
+            var fromUser = (JsonObject)this._facebookApp.Get(id);
             var userProfileUrl = fromUser["link"].ToString();
 
             return new SocialMediaEntry(image, userName, content, date, userProfileUrl, this.Name);

@@ -71,7 +71,7 @@ namespace SocialMediaStream
                     var memory = new System.IO.MemoryStream();
                     stream.CopyTo(memory);
                     memory.Position = 0;
-                    return (new System.Drawing.Bitmap(memory));
+                    return new System.Drawing.Bitmap(memory);
                 }
             }
             catch (Exception ex)
